@@ -1,0 +1,40 @@
+using System.IO;
+using System.Linq;
+using System.Xml;
+using ShareServer.ServerLibrary;
+using Xunit;
+
+namespace ShareServer.Tests
+{
+	[Collection("Server")]
+	public class StartTests
+	{
+		private readonly ShareFixture mFixture;
+
+		public StartTests(ShareFixture fixture)
+		{
+			mFixture = fixture;
+		}
+
+		[Fact]
+		public void HostServesARemoteClient()
+		{
+			File.WriteAllText(Path.Combine(mFixture.Root, "projects", "start.txt"), "start");
+
+			Assert.Contains("projects/start.txt", mFixture.Server.GetFileList("projects"));
+		}
+
+		[Fact]
+		public void StartWritesDefaultServersAndLoadsTheirShares()
+		{
+			SharedFolder[] folders = mFixture.Configuration.GetSharedFolders();
+
+			XmlDocument doc = new XmlDocument();
+			doc.Load(mFixture.ConfigPath("SharedServers.xml"));
+			Assert.Equal("Localhost", doc.GetElementsByTagName("ServerName")[0].InnerText);
+			Assert.Equal("False", doc.GetElementsByTagName("WinLogin")[0].InnerText);
+			SharedFolder projects = folders.Single(folder => folder.AliasName == "projects");
+			Assert.Equal(mFixture.ShareRoot("projects"), projects.FullPath);
+		}
+	}
+}
