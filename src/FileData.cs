@@ -9,6 +9,7 @@ namespace ShareServer.ServerLibrary
 		private byte[] mBytes;
 		private byte[] mHash;
 		private int mImageID;
+		private string mPath;
 
 		public FileData() {}
 
@@ -36,6 +37,12 @@ namespace ShareServer.ServerLibrary
 		{
 			get { return mHash; }
 			set { mHash = value; }
+		}
+
+		public string Path
+		{
+			get { return mPath; }
+			set { mPath = value; }
 		}
 
 		public bool Verify()

@@ -25,7 +25,7 @@ namespace ShareServer.ServerLibrary
 		public static string GetRealPath(string path, SharedFolder folder) 
 		{
 			path = path.ToLower();
-			string realPath = path.Replace(folder.AliasName, folder.FullPath).Replace(VirtualPathSeparationChar, RealPathSeparationChar);
+			string realPath = (folder.FullPath + path.Substring(folder.AliasName.Length)).Replace(VirtualPathSeparationChar, RealPathSeparationChar);
 			if (!IsInsideFolder(realPath, folder.FullPath))
 			{
 				throw new ApplicationException(SR.FileNotFoundMessage(path));
@@ -38,7 +38,7 @@ namespace ShareServer.ServerLibrary
 			string root = Path.GetFullPath(string.IsNullOrEmpty(basePath) ? "." : basePath).TrimEnd('\\', '/');
 			string full = Path.GetFullPath(string.IsNullOrEmpty(realPath) ? "." : realPath).TrimEnd('\\', '/');
 			return full.Equals(root, StringComparison.OrdinalIgnoreCase)
-				|| full.StartsWith(root + RealPathSeparationChar, StringComparison.OrdinalIgnoreCase);
+				|| full.StartsWith(root + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase);
 		}
 
 		public static string GetVirtualPath(string path, SharedFolder folder) 

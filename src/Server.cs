@@ -200,7 +200,27 @@ namespace ShareServer.ServerLibrary
 		public int PutFile(FileData InputFile)
 		{
 			int ret = 0;
-			
+			if (string.IsNullOrEmpty(InputFile.Path))
+			{
+				throw new ArgumentException(SR.NullOrEmptyParameterMessage);
+			}
+			string path = InputFile.Path.ToLower();
+
+			string alias = PathUtil.GetAlias(path);
+			if (!mSharedFolders.Contains(alias))
+			{
+				throw new ApplicationException(SR.AliasNotFound(alias));
+			}
+
+			string realpath = PathUtil.GetRealPath(path, mSharedFolders[alias]);
+			if (InputFile.Hash != null && !InputFile.Verify())
+			{
+				return ret;
+			}
+
+			Directory.CreateDirectory(realpath.Substring(0, realpath.LastIndexOf(@"")));
+			File.WriteAllBytes(realpath, InputFile.Bytes);
+			ret = InputFile.Bytes.Length;
 			return ret;
 		}
 

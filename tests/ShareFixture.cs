@@ -27,10 +27,7 @@ namespace ShareServer.Tests
 		{
 			File.Delete(ConfigPath("SharedServers.xml"));
 			File.Delete(ConfigPath("SharedFolders.xml"));
-			Directory.CreateDirectory(Path.Combine(Root, "projects"));
-			Directory.CreateDirectory(Path.Combine(Root, "archive"));
-			File.WriteAllText(Path.Combine(Root, "Localhost.xml"),
-				"<ProjectStoragePaths>" + StoragePath("projects") + StoragePath("archive") + "</ProjectStoragePaths>");
+			WriteDocsServerData("projects", "archive");
 			Environment.SetEnvironmentVariable("DOCSSERVER_DATA", Root);
 
 			TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
@@ -58,10 +55,17 @@ namespace ShareServer.Tests
 			return Path.Combine(Root, alias).Replace('/', '\\');
 		}
 
-		private string StoragePath(string alias)
+		/// <summary>Creates the shares and writes the stand-in's data file for the server Localhost.</summary>
+		public void WriteDocsServerData(params string[] aliases)
 		{
-			return "<ProjectStoragePath><StorageRootPath>" + ShareRoot(alias) + "</StorageRootPath>"
-				+ "<PublishRootUri>http://localhost/" + alias + "</PublishRootUri></ProjectStoragePath>";
+			string paths = "";
+			foreach (string alias in aliases)
+			{
+				Directory.CreateDirectory(Path.Combine(Root, alias));
+				paths += "<ProjectStoragePath><StorageRootPath>" + ShareRoot(alias) + "</StorageRootPath>"
+					+ "<PublishRootUri>http://localhost/" + alias + "</PublishRootUri></ProjectStoragePath>";
+			}
+			File.WriteAllText(Path.Combine(Root, "Localhost.xml"), "<ProjectStoragePaths>" + paths + "</ProjectStoragePaths>");
 		}
 
 		public void Dispose()

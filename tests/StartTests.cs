@@ -36,5 +36,14 @@ namespace ShareServer.Tests
 			SharedFolder projects = folders.Single(folder => folder.AliasName == "projects");
 			Assert.Equal(mFixture.ShareRoot("projects"), projects.FullPath);
 		}
+
+		[Fact]
+		public void GetFileReloadsTheConfigurationForAnUnknownAlias()
+		{
+			mFixture.WriteDocsServerData("projects", "archive", "later");
+			File.WriteAllText(Path.Combine(mFixture.Root, "later", "late.txt"), "late");
+
+			Assert.Equal(4, mFixture.Server.GetFile("later/late.txt").Bytes.Length);
+		}
 	}
 }
