@@ -18,12 +18,12 @@ namespace ShareServer.ServerLibrary
 		public void AddSharedFolder(string aliasName, string value) 
 		{
 			SharedFolder folder = new SharedFolder(value, aliasName);
-			Server.SharedFolders.Add(aliasName, folder);
+			Server.SharedFolders.Add(folder.AliasName, folder);
 			Server.SaveConfiguration();
 		}
 		public void RemoveShareFolder(string aliasName) 
 		{
-			Server.SharedFolders.Remove(aliasName);
+			Server.SharedFolders.Remove(aliasName.ToLower());
 			Server.SaveConfiguration();
 		}
 	}

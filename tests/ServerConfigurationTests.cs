@@ -1,0 +1,40 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Xml;
+using Xunit;
+
+namespace ShareServer.Tests
+{
+	[Collection("Server")]
+	public class ServerConfigurationTests
+	{
+		private readonly ShareFixture mFixture;
+
+		public ServerConfigurationTests(ShareFixture fixture)
+		{
+			mFixture = fixture;
+		}
+
+		[Fact]
+		public void AddedFolderIsSavedServedAndRemovedWhateverTheAliasCase()
+		{
+			Directory.CreateDirectory(Path.Combine(mFixture.Root, "reports"));
+			File.WriteAllText(Path.Combine(mFixture.Root, "reports", "march.txt"), "march");
+
+			mFixture.Configuration.AddSharedFolder("Reports", mFixture.ShareRoot("reports"));
+
+			Assert.Contains(mFixture.Configuration.GetSharedFolders(), folder => folder.AliasName == "reports");
+			Assert.Equal(new string[] { "reports/march.txt" }, mFixture.Server.GetFileList("reports"));
+			XmlDocument doc = new XmlDocument();
+			doc.Load(mFixture.ConfigPath("SharedFolders.xml"));
+			XmlElement saved = doc.GetElementsByTagName("SharedFolder").Cast<XmlElement>().Single(element => element["Alias"].InnerText == "reports");
+			Assert.Equal(mFixture.ShareRoot("reports"), saved["FullPath"].InnerText);
+
+			mFixture.Configuration.RemoveShareFolder("Reports");
+
+			Assert.DoesNotContain(mFixture.Configuration.GetSharedFolders(), folder => folder.AliasName == "reports");
+			Assert.Throws<ApplicationException>(() => mFixture.Server.GetFileList("reports"));
+		}
+	}
+}
