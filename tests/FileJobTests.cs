@@ -16,17 +16,6 @@ namespace ShareServer.Tests
 			mFixture = fixture;
 		}
 
-		private string RealPath(string virtualPath)
-		{
-			return Path.Combine(mFixture.Root, virtualPath);
-		}
-
-		private void Write(string virtualPath, string text)
-		{
-			Directory.CreateDirectory(Path.GetDirectoryName(RealPath(virtualPath)));
-			File.WriteAllText(RealPath(virtualPath), text);
-		}
-
 		private void SetKeepFiles(bool keepFiles)
 		{
 			File.WriteAllText(mFixture.ConfigPath("SharedFolders.xml"),
@@ -37,9 +26,9 @@ namespace ShareServer.Tests
 		[Fact]
 		public void GetFileListGivesVirtualPathsOfTheFilesOnly()
 		{
-			Write("projects/list/a.txt", "a");
-			Write("projects/list/b.txt", "b");
-			Write("projects/list/inner/c.txt", "c");
+			mFixture.Write("projects/list/a.txt", "a");
+			mFixture.Write("projects/list/b.txt", "b");
+			mFixture.Write("projects/list/inner/c.txt", "c");
 
 			string[] paths = mFixture.Server.GetFileList("projects/list");
 
@@ -50,7 +39,7 @@ namespace ShareServer.Tests
 		[Fact]
 		public void GetFileReturnsVerifiedBytesOrNullWhenMissing()
 		{
-			Write("projects/old-projects.txt", "contents");
+			mFixture.Write("projects/old-projects.txt", "contents");
 
 			FileData data = mFixture.Server.GetFile("projects/old-projects.txt", true);
 
@@ -72,67 +61,67 @@ namespace ShareServer.Tests
 			Assert.Equal(3, mFixture.Server.PutFile(data));
 			Assert.Equal("new", Encoding.UTF8.GetString(mFixture.Server.GetFile("projects/put/new.txt").Bytes));
 			Assert.Equal(0, mFixture.Server.PutFile(bad));
-			Assert.False(File.Exists(RealPath("projects/put/bad.txt")));
+			Assert.False(File.Exists(mFixture.RealPath("projects/put/bad.txt")));
 		}
 
 		[Fact]
 		public void DeleteFileDeletesUnlessKeepFilesIsSet()
 		{
-			Write("projects/delete.txt", "delete");
+			mFixture.Write("projects/delete.txt", "delete");
 
 			File.Delete(mFixture.ConfigPath("SharedFolders.xml"));
 			Server.LoadConfiguration();
 			mFixture.Server.DeleteFile("projects/delete.txt");
-			Assert.True(File.Exists(RealPath("projects/delete.txt")));
+			Assert.True(File.Exists(mFixture.RealPath("projects/delete.txt")));
 
 			SetKeepFiles(true);
 			mFixture.Server.DeleteFile("projects/delete.txt");
-			Assert.True(File.Exists(RealPath("projects/delete.txt")));
+			Assert.True(File.Exists(mFixture.RealPath("projects/delete.txt")));
 
 			SetKeepFiles(false);
 			mFixture.Server.DeleteFile("projects/delete.txt");
-			Assert.False(File.Exists(RealPath("projects/delete.txt")));
+			Assert.False(File.Exists(mFixture.RealPath("projects/delete.txt")));
 		}
 
 		[Fact]
 		public void MoveFileCreatesTheTargetFolder()
 		{
-			Write("projects/move.txt", "move");
+			mFixture.Write("projects/move.txt", "move");
 
 			mFixture.Server.MoveFile("projects/move.txt", "projects/moved/move.txt");
 
-			Assert.False(File.Exists(RealPath("projects/move.txt")));
-			Assert.Equal("move", File.ReadAllText(RealPath("projects/moved/move.txt")));
+			Assert.False(File.Exists(mFixture.RealPath("projects/move.txt")));
+			Assert.Equal("move", File.ReadAllText(mFixture.RealPath("projects/moved/move.txt")));
 		}
 
 		[Fact]
 		public void CopyFileCopiesAcrossAliases()
 		{
-			Write("projects/copy.txt", "copy");
+			mFixture.Write("projects/copy.txt", "copy");
 
 			mFixture.Server.CopyFile("projects/copy.txt", "archive/copies/copy.txt");
 
-			Assert.True(File.Exists(RealPath("projects/copy.txt")));
-			Assert.Equal("copy", File.ReadAllText(RealPath("archive/copies/copy.txt")));
+			Assert.True(File.Exists(mFixture.RealPath("projects/copy.txt")));
+			Assert.Equal("copy", File.ReadAllText(mFixture.RealPath("archive/copies/copy.txt")));
 		}
 
 		[Fact]
 		public void PurgeDirectoryDeletesEveryListedFile()
 		{
-			Write("archive/purge/a.txt", "a");
-			Write("archive/purge/b.txt", "b");
+			mFixture.Write("archive/purge/a.txt", "a");
+			mFixture.Write("archive/purge/b.txt", "b");
 			SetKeepFiles(false);
 
 			mFixture.Server.PurgeDirectory("archive/purge");
 
-			Assert.Empty(Directory.GetFiles(RealPath("archive/purge")));
+			Assert.Empty(Directory.GetFiles(mFixture.RealPath("archive/purge")));
 		}
 
 		[Fact]
 		public void PathExistsOnlyForFilesAndFoldersInsideAShare()
 		{
-			Write("projects/exists/here.txt", "here");
-			File.WriteAllText(RealPath("outside.txt"), "outside");
+			mFixture.Write("projects/exists/here.txt", "here");
+			mFixture.Write("outside.txt", "outside");
 
 			Assert.True(mFixture.Server.PathExists("projects/exists/here.txt"));
 			Assert.True(mFixture.Server.PathExists("projects/exists"));

@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Xml;
 using Xunit;
@@ -19,8 +18,7 @@ namespace ShareServer.Tests
 		[Fact]
 		public void AddedFolderIsSavedServedAndRemovedWhateverTheAliasCase()
 		{
-			Directory.CreateDirectory(Path.Combine(mFixture.Root, "reports"));
-			File.WriteAllText(Path.Combine(mFixture.Root, "reports", "march.txt"), "march");
+			mFixture.Write("reports/march.txt", "march");
 
 			mFixture.Configuration.AddSharedFolder("Reports", mFixture.ShareRoot("reports"));
 

@@ -49,6 +49,18 @@ namespace ShareServer.Tests
 			return Path.Combine(ConfigFolder, fileName);
 		}
 
+		public string RealPath(string virtualPath)
+		{
+			return Path.Combine(Root, virtualPath);
+		}
+
+		/// <summary>Writes a file in a share, creating its folder.</summary>
+		public void Write(string virtualPath, string text)
+		{
+			Directory.CreateDirectory(Path.GetDirectoryName(RealPath(virtualPath)));
+			File.WriteAllText(RealPath(virtualPath), text);
+		}
+
 		/// <summary>The share's root as the server names it: lower-case, with backslashes.</summary>
 		public string ShareRoot(string alias)
 		{

@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using System.Xml;
 using ShareServer.ServerLibrary;
@@ -19,7 +18,7 @@ namespace ShareServer.Tests
 		[Fact]
 		public void HostServesARemoteClient()
 		{
-			File.WriteAllText(Path.Combine(mFixture.Root, "projects", "start.txt"), "start");
+			mFixture.Write("projects/start.txt", "start");
 
 			Assert.Contains("projects/start.txt", mFixture.Server.GetFileList("projects"));
 		}
@@ -41,7 +40,7 @@ namespace ShareServer.Tests
 		public void GetFileReloadsTheConfigurationForAnUnknownAlias()
 		{
 			mFixture.WriteDocsServerData("projects", "archive", "later");
-			File.WriteAllText(Path.Combine(mFixture.Root, "later", "late.txt"), "late");
+			mFixture.Write("later/late.txt", "late");
 
 			Assert.Equal(4, mFixture.Server.GetFile("later/late.txt").Bytes.Length);
 		}
