@@ -114,8 +114,8 @@ namespace ShareServer.ServerLibrary
                                 DocsServer_API.ManagementService.ProjectStoragePath objStorageFolder = objShareProjectsFolders[lngLoopControl];
                                 try {
                                     string discoveredProjectFolder = objStorageFolder.StorageRootPath;
-                                    string[] urlParts = objStorageFolder.PublishRootUri.Split('/');
-                                    string discoveredPublishProjectFolder = urlParts[(urlParts.Length - 1)];;
+                                    string[] urlParts = objStorageFolder.PublishRootUri?.Split('/');
+                                    string discoveredPublishProjectFolder = urlParts?[(urlParts.Length - 1)];;
                                     if (discoveredProjectFolder == null) {
                                         throw new ApplicationException(SR.NullPathFound(SharedFoldersConfig));
                                     }
@@ -159,7 +159,7 @@ namespace ShareServer.ServerLibrary
 			if (document.DocumentElement["Options"] != null) {
 				XmlElement optionsNode = document.DocumentElement["Options"];
 				XmlElement keepFilesNode = optionsNode["KeepFiles"];
-				if (keepFilesNode.InnerText != null) {
+				if (keepFilesNode != null && keepFilesNode.InnerText != null) {
 					mKeepFiles = bool.Parse(keepFilesNode.InnerText);
 				}
 			}
@@ -218,7 +218,7 @@ namespace ShareServer.ServerLibrary
 				return ret;
 			}
 
-			Directory.CreateDirectory(realpath.Substring(0, realpath.LastIndexOf(@"")));
+			Directory.CreateDirectory(realpath.Substring(0, realpath.LastIndexOf(@"\")));
 			File.WriteAllBytes(realpath, InputFile.Bytes);
 			ret = InputFile.Bytes.Length;
 			return ret;
@@ -469,6 +469,12 @@ namespace ShareServer.ServerLibrary
 					
 					writer.WriteEndElement();//ShareFolder
 				}
+
+				writer.WriteStartElement("Options");
+				writer.WriteStartElement("KeepFiles");
+				writer.WriteString(mKeepFiles.ToString());
+				writer.WriteEndElement();
+				writer.WriteEndElement();//Options
 
 				writer.WriteEndElement();//ShareFolders
 			}

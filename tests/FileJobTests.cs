@@ -62,6 +62,7 @@ namespace ShareServer.Tests
 			Assert.Equal("new", Encoding.UTF8.GetString(mFixture.Server.GetFile("projects/put/new.txt").Bytes));
 			Assert.Equal(0, mFixture.Server.PutFile(bad));
 			Assert.False(File.Exists(mFixture.RealPath("projects/put/bad.txt")));
+			Assert.Empty(Directory.GetDirectories(mFixture.RealPath("projects/put")));
 		}
 
 		[Fact]
@@ -75,6 +76,8 @@ namespace ShareServer.Tests
 			Assert.True(File.Exists(mFixture.RealPath("projects/delete.txt")));
 
 			SetKeepFiles(true);
+			File.WriteAllText(mFixture.ConfigPath("SharedFolders.xml"), "<SharedFolders><Options /></SharedFolders>");
+			Server.LoadConfiguration();
 			mFixture.Server.DeleteFile("projects/delete.txt");
 			Assert.True(File.Exists(mFixture.RealPath("projects/delete.txt")));
 

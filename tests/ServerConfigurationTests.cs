@@ -1,6 +1,8 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Xml;
+using ShareServer.ServerLibrary;
 using Xunit;
 
 namespace ShareServer.Tests
@@ -19,6 +21,8 @@ namespace ShareServer.Tests
 		public void AddedFolderIsSavedServedAndRemovedWhateverTheAliasCase()
 		{
 			mFixture.Write("reports/march.txt", "march");
+			File.Delete(mFixture.ConfigPath("SharedFolders.xml"));
+			Server.LoadConfiguration();
 
 			mFixture.Configuration.AddSharedFolder("Reports", mFixture.ShareRoot("reports"));
 
@@ -28,6 +32,7 @@ namespace ShareServer.Tests
 			doc.Load(mFixture.ConfigPath("SharedFolders.xml"));
 			XmlElement saved = doc.GetElementsByTagName("SharedFolder").Cast<XmlElement>().Single(element => element["Alias"].InnerText == "reports");
 			Assert.Equal(mFixture.ShareRoot("reports"), saved["FullPath"].InnerText);
+			Assert.Equal("True", doc.GetElementsByTagName("KeepFiles")[0].InnerText);
 
 			mFixture.Configuration.RemoveShareFolder("Reports");
 

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using System.Xml;
 using ShareServer.ServerLibrary;
@@ -43,6 +44,12 @@ namespace ShareServer.Tests
 			mFixture.Write("later/late.txt", "late");
 
 			Assert.Equal(4, mFixture.Server.GetFile("later/late.txt").Bytes.Length);
+
+			// A share folder without a publish address is shared under its folder's name.
+			mFixture.Write("unpublished/plain.txt", "plain");
+			File.WriteAllText(mFixture.RealPath("Localhost.xml"), "<ProjectStoragePaths><ProjectStoragePath><StorageRootPath>"
+				+ mFixture.ShareRoot("unpublished") + "</StorageRootPath></ProjectStoragePath></ProjectStoragePaths>");
+			Assert.Equal(5, mFixture.Server.GetFile("unpublished/plain.txt").Bytes.Length);
 		}
 	}
 }

@@ -36,7 +36,7 @@ namespace DocsServer_API
 			{
 				ProjectStoragePath path = new ProjectStoragePath();
 				path.StorageRootPath = element["StorageRootPath"].InnerText;
-				path.PublishRootUri = element["PublishRootUri"].InnerText;
+				path.PublishRootUri = element["PublishRootUri"]?.InnerText;
 				paths.Add(path);
 			}
 			return paths.ToArray();
