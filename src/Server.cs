@@ -59,18 +59,14 @@ namespace ShareServer.ServerLibrary
 				doc.Load(serverConfigPath);
 			}
 
-			XmlElement element = null;
-			foreach (XmlElement element_loopVariable in doc.GetElementsByTagName("SharedServers")) {
-				element = element_loopVariable;
-				XmlElement serverNode = null;
-				foreach (XmlElement serverNode_loopVariable in element.GetElementsByTagName(SharedServerElement)) {
-					serverNode = serverNode_loopVariable;
+			foreach (XmlElement element in doc.GetElementsByTagName("SharedServers")) {
+				foreach (XmlElement serverNode in element.GetElementsByTagName(SharedServerElement)) {
 					XmlElement serverNameNode = serverNode["ServerName"];
 					XmlElement usernameNode = serverNode["Username"];
 					XmlElement passwordNode = serverNode["Password"];
 					string winLogin = serverNode["WinLogin"].InnerText.ToLower();
 
-					if ((winLogin ?? "") == ("false" ?? "")) {
+					if (winLogin == "false") {
 						SharedServer server = new SharedServer(serverNameNode.InnerText, usernameNode.InnerText, passwordNode.InnerText);
 						mSharedServers.Add(server.ServerName, server);
 					}
