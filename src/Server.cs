@@ -91,12 +91,12 @@ namespace ShareServer.ServerLibrary
                                          DocsServer_API.API.InitServices(server.ServerName,
                                                             server.UserName, server.Password, 
                                                             false, 
-                                                              (DocsServer_API.API.eNumServices.SOAPCOMMANagement + (int)DocsServer_API.API.eNumServices.SOAPCOMMAPublisher), 
+                                                              (DocsServer_API.API.eNumServices.SOAPCOMMANagement | DocsServer_API.API.eNumServices.SOAPCOMMAPublisher), 
                                                             400);
                                     } else {
                                         DocsServer_API.API.InitServices(server.ServerName, "", "", 
                                                                 true, 
-                                                                    (DocsServer_API.API.eNumServices.SOAPCOMMANagement + (int)DocsServer_API.API.eNumServices.SOAPCOMMAPublisher), 
+                                                                    (DocsServer_API.API.eNumServices.SOAPCOMMANagement | DocsServer_API.API.eNumServices.SOAPCOMMAPublisher), 
                                                                 400);
                                     }
 
@@ -275,7 +275,7 @@ namespace ShareServer.ServerLibrary
 				throw new ApplicationException(SR.AliasNotFound(alias));
 			}
 
-			SharedFolder folder = (SharedFolder)mSharedFolders[alias];
+			SharedFolder folder = mSharedFolders[alias];
 			string realpath = PathUtil.GetRealPath(path, folder);
 			if (!File.Exists(realpath)) {
 				throw new ApplicationException(SR.FileNotFoundMessage(realpath));
@@ -309,8 +309,8 @@ namespace ShareServer.ServerLibrary
 				throw new ApplicationException(SR.AliasNotFound(newFileAlias));
 			}
 
-			SharedFolder oldFileFolder = (SharedFolder) mSharedFolders[oldFileAlias];
-			SharedFolder newFileFolder = (SharedFolder) mSharedFolders[newFileAlias];
+			SharedFolder oldFileFolder = mSharedFolders[oldFileAlias];
+			SharedFolder newFileFolder = mSharedFolders[newFileAlias];
 			
 			string oldRealPath = PathUtil.GetRealPath(oldFilePath, oldFileFolder);
 			string newRealPath = PathUtil.GetRealPath(newFilePath, newFileFolder);
@@ -359,8 +359,8 @@ namespace ShareServer.ServerLibrary
 				throw new ApplicationException(SR.AliasNotFound(newFileAlias));
 			}
 
-			SharedFolder oldFileFolder = (SharedFolder) mSharedFolders[oldFileAlias];
-			SharedFolder newFileFolder = (SharedFolder) mSharedFolders[newFileAlias];
+			SharedFolder oldFileFolder = mSharedFolders[oldFileAlias];
+			SharedFolder newFileFolder = mSharedFolders[newFileAlias];
 			
 			string oldRealPath = PathUtil.GetRealPath(oldFilePath, oldFileFolder);
 			string newRealPath = PathUtil.GetRealPath(newFilePath, newFileFolder);
@@ -420,7 +420,7 @@ namespace ShareServer.ServerLibrary
 					throw new ApplicationException(SR.AliasNotFound(pathAlias));
 				}
 
-				SharedFolder folder = (SharedFolder)mSharedFolders[pathAlias];
+				SharedFolder folder = mSharedFolders[pathAlias];
 				pathRealPath = PathUtil.GetRealPath(path, folder);
 				if (!File.Exists(pathRealPath) && !Directory.Exists(pathRealPath))
 				{
