@@ -61,7 +61,7 @@ namespace ShareServer.ServerLibrary
 			if (first.Length != second.Length)
 				return false;
 
-			for (int i=0; i<=second.Length-1; i++)
+			for (int i=0; i<second.Length; i++)
 			{
 				if (first[i] != second[i])
 					return false;

@@ -111,7 +111,7 @@ namespace ShareServer.ServerLibrary
                                 try {
                                     string discoveredProjectFolder = objStorageFolder.StorageRootPath;
                                     string[] urlParts = objStorageFolder.PublishRootUri?.Split('/');
-                                    string discoveredPublishProjectFolder = urlParts?[(urlParts.Length - 1)];;
+                                    string discoveredPublishProjectFolder = urlParts?[urlParts.Length - 1];
                                     if (discoveredProjectFolder == null) {
                                         throw new ApplicationException(SR.NullPathFound(SharedFoldersConfig));
                                     }
@@ -184,8 +184,8 @@ namespace ShareServer.ServerLibrary
 				}
 
 				string[] filePaths = Directory.GetFiles(realdir);
-				string[] virtualPaths = new string[filePaths.Length-1 + 1];
-				for (int i=0; i<=filePaths.Length-1; i++)
+				string[] virtualPaths = new string[filePaths.Length];
+				for (int i=0; i<filePaths.Length; i++)
 				{
 					virtualPaths[i] = PathUtil.GetVirtualPath(filePaths[i], folder);
 				}
@@ -252,7 +252,7 @@ namespace ShareServer.ServerLibrary
 
                 byte[] bytes;
                 using (FileStream stream = File.OpenRead(realpath)) {
-                    bytes = new byte[(int)stream.Length-1 + 1];
+                    bytes = new byte[stream.Length];
                     stream.Read(bytes, 0, (int)stream.Length);
                 }
 
@@ -328,7 +328,7 @@ namespace ShareServer.ServerLibrary
 				{
 					Directory.CreateDirectory(newFilePathRoot);
 				}
-				catch (Exception ex)
+				catch (Exception)
 				{
 					throw new ApplicationException("Can't create directory.");
 				}
@@ -378,7 +378,7 @@ namespace ShareServer.ServerLibrary
 				{
 					Directory.CreateDirectory(newFilePathRoot);
 				}
-				catch (Exception ex)
+				catch (Exception)
 				{
 					throw new ApplicationException("Can't create directory.");
 				}
@@ -398,8 +398,7 @@ namespace ShareServer.ServerLibrary
 			string[] allFiles = GetFileList(directory);
 			for (int i=0; i<allFiles.Length; i++) 
 			{
-				string path = allFiles[i];
-				DeleteFile(path);
+				DeleteFile(allFiles[i]);
 			}
 		}
 
