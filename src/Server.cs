@@ -449,7 +449,7 @@ namespace ShareServer.ServerLibrary
 			using (XmlTextWriter writer = new XmlTextWriter(configPath, null)) 
 			{
 				writer.Formatting = Formatting.Indented;
-				writer.WriteStartElement( "SharedFolders ");
+				writer.WriteStartElement( "SharedFolders");
 				writer.WriteAttributeString( "xmlns", @"http://tempuri.org/SharedFolders.xsd");
 					
 				foreach (SharedFolder folder in mSharedFolders.Values) {
@@ -462,7 +462,7 @@ namespace ShareServer.ServerLibrary
 					writer.WriteString(folder.FullPath);
 					writer.WriteEndElement();
 					
-					writer.WriteEndElement();//ShareFolder
+					writer.WriteEndElement();//SharedFolder
 				}
 
 				writer.WriteStartElement("Options");
@@ -471,7 +471,7 @@ namespace ShareServer.ServerLibrary
 				writer.WriteEndElement();
 				writer.WriteEndElement();//Options
 
-				writer.WriteEndElement();//ShareFolders
+				writer.WriteEndElement();//SharedFolders
 			}
 		}
 	}
