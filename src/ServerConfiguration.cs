@@ -15,9 +15,9 @@ namespace ShareServer.ServerLibrary
 			return (SharedFolder[]) sharefoldersList.ToArray(typeof(SharedFolder));
 		}
 
-		public void AddSharedFolder(string aliasName, string value) 
+		public void AddSharedFolder(string aliasName, string fullPath) 
 		{
-			SharedFolder folder = new SharedFolder(value, aliasName);
+			SharedFolder folder = new SharedFolder(fullPath, aliasName);
 			Server.SharedFolders.Add(folder.AliasName, folder);
 			Server.SaveConfiguration();
 		}
